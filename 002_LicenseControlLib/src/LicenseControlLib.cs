@@ -42,6 +42,34 @@ namespace LicenseControlLib {
         [DispId(140), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         [return: MarshalAs(UnmanagedType.BStr)]
         public virtual extern string GetErrorString(PSLICENSE_ERRORCODE err, LICENSESIMOPERATION Op, PREDATOR_PRODUCT product);
+        [DispId(120)]
+        public virtual extern PREDATOR_PRODUCT product { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(121)]
+        public virtual extern int Family { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(122)]
+        public virtual extern int maxver { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(123)]
+        public virtual extern int minver { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(124)]
+        public virtual extern int DaysLeft { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(125)]
+        public virtual extern int OEMid { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(126)]
+        public virtual extern PSLICENSE_ERRORCODE Status { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(130)]
+        public virtual extern string GetUserName { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(131)]
+        public virtual extern string GetCompanyName { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(132)]
+        public virtual extern string GetSerialNumber { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(133)]
+        public virtual extern string GetProductName { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(134)]
+        public virtual extern string GetAppName { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(135)]
+        public virtual extern string GetUniqueID { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+        [DispId(136)]
+        public virtual extern string GetLicenseTypeName { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
     }
 
     /// <summary>
@@ -171,5 +199,79 @@ namespace LicenseControlLib {
         [DispId(140), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         [return: MarshalAs(UnmanagedType.BStr)]
         string GetErrorString(PSLICENSE_ERRORCODE err, LICENSESIMOPERATION Op, PREDATOR_PRODUCT product);
+        [DispId(120)]
+        PREDATOR_PRODUCT product { get; }
+        [DispId(121)]
+        int Family { get; }
+        [DispId(122)]
+        int maxver { get; }
+        [DispId(123)]
+        int minver { get; }
+        [DispId(124)]
+        int DaysLeft { get; }
+        [DispId(125)]
+        int OEMid { get; }
+        [DispId(126)]
+        PSLICENSE_ERRORCODE Status { get; }
+        [DispId(130)]
+        string GetUserName { get; }
+        [DispId(131)]
+        string GetCompanyName { get; }
+        [DispId(132)]
+        string GetSerialNumber { get; }
+        [DispId(133)]
+        string GetProductName { get; }
+        [DispId(134)]
+        string GetAppName { get; }
+        [DispId(135)]
+        string GetUniqueID { get; }
+        [DispId(136)]
+        string GetLicenseTypeName { get; }
+    }
+
+    /// <summary>
+    /// The control's event dispinterface; the control raises no events that this library handles.
+    /// </summary>
+    [ComImport]
+    [Guid("331EC385-8FA8-4B24-9E48-95118815B35F")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable)]
+    public interface _DLicenseControlEvents
+    {
+    }
+
+    [ComEventInterface(typeof(_DLicenseControlEvents), typeof(_DLicenseControlEvents_EventProvider))]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
+    [ComVisible(false)]
+    public interface _DLicenseControlEvents_Event
+    {
+    }
+
+    [ComImport]
+    [Guid("3CEA163F-1422-4436-926D-488925DE369A")]
+    [CoClass(typeof(LicenseActiveXControlClass))]
+    public interface LicenseActiveXControl : _DLicenseControl, _DLicenseControlEvents_Event
+    {
+    }
+
+    internal sealed partial class _DLicenseControlEvents_EventProvider
+    {
+        /// <summary>
+        /// Unadvises every sink helper by its cookie and releases the connection point; nothing to
+        /// do before Init has run.
+        /// </summary>
+        public void Finalize()
+        {
+            if (this.m_ConnectionPoint == null)
+            {
+                return;
+            }
+            foreach (_DLicenseControlEvents_SinkHelper sinkHelper in this.m_aEventSinkHelpers)
+            {
+                this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
+            }
+            Marshal.ReleaseComObject(this.m_ConnectionPoint);
+            this.m_ConnectionPoint = null;
+        }
     }
 }

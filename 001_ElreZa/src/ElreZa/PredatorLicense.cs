@@ -23,9 +23,9 @@ namespace ElreZa
             strError = "";
             Console.WriteLine("Checking License...");
 
-            PSLICENSE_ERRORCODE errorCode = PSLICENSE_ERRORCODE.PSLEC_CANNOT_PERFORM;
-            LICENSESIMOPERATION opCode = LICENSESIMOPERATION.LSO_REGULAR_CHECK_CALL;
-            PREDATOR_PRODUCT productID = PREDATOR_PRODUCT.PPROD_MDC;
+            PSLICENSE_ERRORCODE errorCode = PSLICENSE_ERRORCODE.PSLICENSE_ERRORCODE_FAILED;
+            LICENSESIMOPERATION opCode = LICENSESIMOPERATION.LICENSEOPERATION_CHECKSIGNATURE;
+            PREDATOR_PRODUCT productID = PREDATOR_PRODUCT.PREDATORPRODUCT_MDC;
 
             try
             {
@@ -45,16 +45,16 @@ namespace ElreZa
                 if (HashHelper.ComputeHash(InternalVerificationTool.GetExePath() + @"\LicenseControlLib.dll") != "797edeff7148eb63601924ebb6e2d638e031339e4a84fdd75c711fafdfc128ad")
                     throw new Exception(errorCode.ToString() + " - 6");
 
-                opCode = LICENSESIMOPERATION.LSO_REGULAR;
+                opCode = LICENSESIMOPERATION.LICENSEOPERATION_ALLOC;
                 int resNum = 12;
                 errorCode = _axLicenseControl.Op(opCode, productID, resNum, 0);
-                if (errorCode != PSLICENSE_ERRORCODE.PSLEC_OK)
+                if (errorCode != PSLICENSE_ERRORCODE.PSLICENSE_ERRORCODE_SUCCESS)
                 {
                     strError = "PDM License Error: " + _axLicenseControl.GetErrorString(errorCode, opCode, productID);
                     // The fallback keeps strError, so a combined message lists both failures.
-                    productID = PREDATOR_PRODUCT.PPROD_GENERAL;
+                    productID = PREDATOR_PRODUCT.PREDATORPRODUCT_NONE;
                     errorCode = _axLicenseControl.Op(opCode, productID, resNum, 0);
-                    if (errorCode != PSLICENSE_ERRORCODE.PSLEC_OK)
+                    if (errorCode != PSLICENSE_ERRORCODE.PSLICENSE_ERRORCODE_SUCCESS)
                     {
                         strError += ", MDC License Error: " + _axLicenseControl.GetErrorString(errorCode, opCode, productID);
                         throw new Exception(strError + " - 7");
@@ -68,7 +68,7 @@ namespace ElreZa
                 {
                     Console.WriteLine("PDM License is valid");
                 }
-                bool isLicensed = errorCode == PSLICENSE_ERRORCODE.PSLEC_OK;
+                bool isLicensed = errorCode == PSLICENSE_ERRORCODE.PSLICENSE_ERRORCODE_SUCCESS;
                 LicenseChecked?.Invoke(this, new LicenseEventArgs(isLicensed, strError));
                 return isLicensed;
             }
