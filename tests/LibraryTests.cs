@@ -27,6 +27,19 @@ namespace ElreZa.Tests
             return Write(name, Encoding.ASCII.GetBytes(content));
         }
 
+        /// <summary>
+        /// The data source the report library makes from CSV data, as Program registers it.
+        /// </summary>
+        private static StiDataSource DataSourceFromCsv(string csv)
+        {
+            DataSet dataSet = new DataSet();
+            dataSet.Tables.Add(CsvReader.ReadCsv(Write(".csv", csv)));
+            StiReport report = new StiReport();
+            report.RegData("Data", dataSet, false);
+            report.Dictionary.Synchronize();
+            return report.Dictionary.DataSources.Single();
+        }
+
         [Fact]
         public void LicenceCheckRefusesAndTellsOnceWhichStepFailed()
         {
@@ -83,12 +96,7 @@ namespace ElreZa.Tests
         {
             CustomFunctions.RegisterCustomFunctions();
             MethodInfo function = StiFunctions.Functions["CustomCategory.CountAndApplyStyle"];
-            DataSet dataSet = new DataSet();
-            dataSet.Tables.Add(CsvReader.ReadCsv(Write(".csv", "Id,Name\n1,Alice\n2,Bob\n3,Alice\n")));
-            StiReport report = new StiReport();
-            report.RegData("Data", dataSet, false);
-            report.Dictionary.Synchronize();
-            StiDataSource source = report.Dictionary.DataSources.Single();
+            StiDataSource source = DataSourceFromCsv("Id,Name\n1,Alice\n2,Bob\n3,Alice\n");
 
             CountAndStyle red = (CountAndStyle)function.Invoke(null, new object[] { source, "Name", "Alice" });
             CountAndStyle green = (CountAndStyle)function.Invoke(null, new object[] { source, "Name", "alice" });
@@ -99,15 +107,9 @@ namespace ElreZa.Tests
         [Fact]
         public void CountAndApplyStyleGivesZeroAndGreenForBadInput()
         {
-            DataSet dataSet = new DataSet();
-            dataSet.Tables.Add(CsvReader.ReadCsv(Write(".csv", "Name\nAlice\n")));
-            StiReport report = new StiReport();
-            report.RegData("Data", dataSet, false);
-            report.Dictionary.Synchronize();
-
             foreach (CountAndStyle result in new[] {
                 CustomFunctions.CountAndApplyStyle(null, "Name", "Alice"),
-                CustomFunctions.CountAndApplyStyle(report.Dictionary.DataSources.Single(), "", "Alice") })
+                CustomFunctions.CountAndApplyStyle(DataSourceFromCsv("Name\nAlice\n"), "", "Alice") })
             {
                 Assert.Equal(0, result.Count);
                 Assert.Equal("Green", result.Color);
