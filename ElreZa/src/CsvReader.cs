@@ -17,14 +17,14 @@ public class CsvReader
         {
             while (!sr.EndOfStream)
             {
-                string[] rows = sr.ReadLine().Split(',');
+                string[] values = sr.ReadLine().Split(',');
                 if (first)
                 {
-                    foreach (string rowData in rows)
+                    foreach (string columnName in values)
                     {
                         // Column names come from the header line. A repeated or empty name makes
                         // DataTable.Columns.Add throw.
-                        dt.Columns.Add(rowData);
+                        dt.Columns.Add(columnName);
                     }
                     first = false;
                 }
@@ -32,7 +32,7 @@ public class CsvReader
                 {
                     // A data line with more values than there are columns makes Rows.Add throw.
                     // Fewer values leave the remaining columns null.
-                    dt.Rows.Add(rows);
+                    dt.Rows.Add(values);
                 }
             }
         }
