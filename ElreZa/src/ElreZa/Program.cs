@@ -122,7 +122,6 @@ namespace ElreZa
                 }
             }
 
-            string pdfFilePath = outputFilePath;
             Stimulsoft.Report.StiReport myReport = new Stimulsoft.Report.StiReport();
 
             if (reportLoadFile != null && reportLoadFile != "")
@@ -194,11 +193,11 @@ namespace ElreZa
                     }
 
                     myReport.Render(false);
-                    myReport.ExportDocument(Stimulsoft.Report.StiExportFormat.Pdf, pdfFilePath);
+                    myReport.ExportDocument(Stimulsoft.Report.StiExportFormat.Pdf, outputFilePath);
                     if (openPDF)
                     {
                         // Opens the file with its associated program through the shell.
-                        System.Diagnostics.Process.Start(pdfFilePath);
+                        System.Diagnostics.Process.Start(outputFilePath);
                     }
                 }
                 catch (Exception e)
